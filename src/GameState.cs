@@ -1,0 +1,10 @@
+/* GAMESTATE */
+public enum GameState
+{
+    Title,
+    InGame,
+    Pause,
+    GameOver,
+    PreContinue,
+    LevelCompleted
+}

@@ -1,0 +1,46 @@
+using System.Collections;
+using UnityEngine;
+
+public class Popin_Wait : Popin {
+
+    // OPTIONS
+    public bool autoSkip;
+    public float waitTime;
+
+    public GameObject skipObject;
+
+
+    /***********/
+    /* METHODS */
+    /***********/
+
+    public override void Open() {
+        base.Open();
+
+        StartSkipDelay();
+    }
+
+    public override void Close() {
+        if (!autoSkip && !skipObject.activeSelf) {
+            return;
+        }
+        base.Close();
+    }
+
+    public void StartSkipDelay() {
+        if (skipObject) {
+            skipObject.SetActive(false);
+        }
+        StartCoroutine(ShowSkipTextDelay(waitTime + openAnim.animationTime));
+    }
+
+    IEnumerator ShowSkipTextDelay(float pTime) {
+        yield return new WaitForSeconds(pTime);
+    
+        if (autoSkip) {
+            Close();
+        } else {
+            skipObject.SetActive(true);
+        }
+    }
+}
