@@ -90,7 +90,7 @@ public class GameManager : MonoBehaviour
     private void Awake()
     {
         InitSingleton();
-        _sensivity = baseSensivity;
+        _sensivity = PlayerPrefs.HasKey(SENSIVITY_PLAYERPREF) ? PlayerPrefs.GetFloat(SENSIVITY_PLAYERPREF) : baseSensivity;
 
         if (PlayerPrefs.HasKey(HAPTIC_FEEDBACK_PLAYERPREF))
         {

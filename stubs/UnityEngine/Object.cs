@@ -11,7 +11,14 @@ namespace UnityEngine
     public class Object
     {
         internal bool destroyed;
-        public string name;
+        private string _name;
+
+        // A component's name is its GameObject's.
+        public string name
+        {
+            get => this is Component lComponent ? lComponent.gameObject.name : _name;
+            set => _name = value;
+        }
 
         public int GetInstanceID() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
 
