@@ -48,7 +48,17 @@ public abstract class ExampleScene
         {
             return $"Unknown command \"{lWords[0]}\"; the commands: {string.Join(", ", commands.Keys)}.";
         }
-        return lCommand(lArgument) ?? Run(1f);
+        string lRefusal = null;
+        try
+        {
+            lRefusal = lCommand(lArgument);
+        }
+        catch (Exception lException)
+        {
+            // As in Unity, a handler's exception is logged and the frames go on.
+            Debug.LogError(lException);
+        }
+        return lRefusal ?? Run(1f);
     }
 
     protected void PressForOneFrame(KeyCode pKey) => _keys = new[] { pKey };
@@ -67,7 +77,7 @@ public abstract class ExampleScene
     protected static bool TryNumber(string pArgument, out float pNumber) => float.TryParse(pArgument, NumberStyles.Float, CultureInfo.InvariantCulture, out pNumber);
 
     // A number command: the argument, or the default when there is one and none was typed.
-    protected static string WithNumber(string pName, string pArgument, float? pDefault, Action<float> pUse)
+    protected static string WithNumber(string pName, string pArgument, float? pDefault, Func<float, string> pUse)
     {
         if (!TryNumber(pArgument, out float lNumber))
         {
@@ -77,7 +87,12 @@ public abstract class ExampleScene
             }
             lNumber = pDefault.Value;
         }
-        pUse(lNumber);
+        return pUse(lNumber);
+    }
+
+    protected static string Act(Action pAction)
+    {
+        pAction();
         return null;
     }
 

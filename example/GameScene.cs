@@ -212,20 +212,20 @@ public class GameScene : ExampleScene
     private void AddCommands()
     {
         commands["play"] = a => Tap(_ui.titleScreen, () => GameManager.instance.OnPlay());
-        commands["pass"] = a => WithNumber("pass", a, 1, n => LevelManager.instance.PatternPassed((int)n));
+        commands["pass"] = a => WithNumber("pass", a, 1, n => Act(() => LevelManager.instance.PatternPassed((int)n)));
         commands["hit"] = a => Hit();
-        commands["unspawn"] = a => Run(LevelManager.instance.UnspawnCurrentPattern);
-        commands["score"] = a => WithNumber("score", a, 1, n => LevelManager.instance.IncreaseScore((int)n));
-        commands["coin"] = a => WithNumber("coin", a, 1, n => LevelManager.instance.IncreaseCoins((int)n));
-        commands["perfect"] = a => Run(UIManager.instance.OnPerfect);
-        commands["superjump"] = a => Run(() =>
+        commands["unspawn"] = a => Act(LevelManager.instance.UnspawnCurrentPattern);
+        commands["score"] = a => WithNumber("score", a, 1, n => Act(() => LevelManager.instance.IncreaseScore((int)n)));
+        commands["coin"] = a => WithNumber("coin", a, 1, n => Act(() => LevelManager.instance.IncreaseCoins((int)n)));
+        commands["perfect"] = a => Act(UIManager.instance.OnPerfect);
+        commands["superjump"] = a => Act(() =>
         {
             CustomCamera.instance.SuperJumpFov();
             UIManager.instance.OnSuperJump();
         });
-        commands["die"] = a => Run(GameManager.instance.OnGameover);
+        commands["die"] = a => Act(GameManager.instance.OnGameover);
         commands["continue"] = a => Tap(_ui.continueBtn, UIManager.instance.OnBtnContinue);
-        commands["finish"] = a => Run(GameManager.instance.OnLevelCompleted);
+        commands["finish"] = a => Act(GameManager.instance.OnLevelCompleted);
         commands["title"] = a => Tap(_levelCompleteTap.activeInHierarchy ? _levelCompleteTap : _ui.restartTap, GameManager.instance.OnTitle);
         commands["params"] = a => Tap(Find("Title Screen/Parameters Button"), UIManager.instance.OnBtnParameters);
         commands["sensitivity"] = a => WithNumber("sensitivity", a, null, n => Set(_ui.sensivitySlider, n));
@@ -239,15 +239,9 @@ public class GameScene : ExampleScene
         commands["cancel"] = a => Tap(Find("Popin_ConfirmResetProgress/Background/Cancel Button"), UIManager.instance.OnBtnCancelResetProgress);
         commands["shop"] = a => Tap(Find("Title Screen/Shop Button"), UIManager.instance.OnBtnShop);
         commands["closeshop"] = a => Tap(Find("Popin_Shop/Background/Close Button"), UIManager.instance.OnBtnCloseShop);
-        commands["back"] = a => Run(() => PressForOneFrame(KeyCode.Escape));
+        commands["back"] = a => Act(() => PressForOneFrame(KeyCode.Escape));
         commands["quit"] = a => Tap(Find("Popin_Quit/Background/Quit Button"), UIManager.instance.OnBtnQuit);
         commands["cancelquit"] = a => Tap(Find("Popin_Quit/Background/Cancel Button"), UIManager.instance.OnBtnCancelQuit);
-    }
-
-    private static string Run(System.Action pAction)
-    {
-        pAction();
-        return null;
     }
 
     // The runner lands on its colour's platform in the nearest spawned pattern ahead.
@@ -255,7 +249,7 @@ public class GameScene : ExampleScene
     {
         Pattern lPattern = Patterns().FirstOrDefault(p => p.spawned && p.transform.position.z > _player.transform.position.z - 1f);
         Platform lPlatform = lPattern?.GetComponentsInChildren<Platform>().FirstOrDefault(p => !p.isDeadly && p.color == _player.color);
-        return lPlatform == null ? "No spawned pattern ahead." : Run(() => lPlatform.UnSpawn());
+        return lPlatform == null ? "No spawned pattern ahead." : Act(() => lPlatform.UnSpawn());
     }
 
     private string Set(Slider pSlider, float pValue) => Tap(pSlider.gameObject, () => pSlider.value = pValue);
