@@ -73,6 +73,7 @@ public class PopinsScene : ExampleScene
 
         Popin_Wait lWait = MakePopin<Popin_Wait>("popin wait", lCanvas, Anim(AnimType.fade, 0.3f, Ease.Linear, 1f, 0f), Anim(AnimType.fade, 0.3f, Ease.Linear, 0f, 1f));
         lWait.waitTime = 2f;
+        Text("Message", lWait.background.transform, "Please wait");
         lWait.skipObject = Text("Skip", lWait.background.transform, "Tap to skip").gameObject;
 
         Popin_Wait_Multi lWaitMulti = MakePopin<Popin_Wait_Multi>("popin wait multi", lCanvas, Anim(AnimType.scale, 0.3f, Ease.OutBack, 1f, 0f), Anim(AnimType.scale, 0.2f, Ease.InSine, 0f, 1f));

@@ -18,10 +18,7 @@ namespace UnityEngine.UI
         public float fillAmount = 1f;
     }
 
-    public class Text : Graphic
-    {
-        public string text;
-    }
+    public class Text : Graphic { }
 
     // Setting a new value fires onValueChanged, as in Unity.
     public class Slider : MonoBehaviour

@@ -28,7 +28,6 @@ namespace UnityEngine
         public static Vector3 operator +(Vector3 pA, Vector3 pB) => new Vector3(pA.x + pB.x, pA.y + pB.y, pA.z + pB.z);
         public static Vector3 operator -(Vector3 pA, Vector3 pB) => new Vector3(pA.x - pB.x, pA.y - pB.y, pA.z - pB.z);
         public static Vector3 operator *(Vector3 pV, float pF) => new Vector3(pV.x * pF, pV.y * pF, pV.z * pF);
-        public static Vector3 operator *(float pF, Vector3 pV) => pV * pF;
         public static float Dot(Vector3 pA, Vector3 pB) => pA.x * pB.x + pA.y * pB.y + pA.z * pB.z;
         public override string ToString() => $"({x:0.##}, {y:0.##}, {z:0.##})";
     }
