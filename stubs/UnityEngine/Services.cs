@@ -91,7 +91,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object pMessage) => Console.WriteLine(pMessage);
         public static void LogError(object pMessage) => Console.WriteLine("Error: " + pMessage);
     }
 
