@@ -292,7 +292,7 @@ public class GameScene : ExampleScene
         _vibrations = Handheld.vibrations;
         lLines.Add($"runner: z {_player.transform.position.z:0.#} {_player.color}" + (_player.superJump ? " super jump" : ""));
         lLines.Add("patterns: " + string.Join(" | ", Patterns().Select(p => $"z {p.transform.position.z:0} scale {p.transform.localScale.x:0.##} ["
-            + string.Join(" ", p.GetComponentsInChildren<Platform>().Select(l => l.isDeadly ? (l.rotate ? "rotating-death" : "death") : l.color.ToString())) + "]"))
+            + string.Join(" ", p.GetComponentsInChildren<Platform>().Select(l => l.isDeadly ? (l.rotate ? $"death turned {System.Math.Acos(System.Math.Min(1f, l.transform.rotation.w)) * 360 / System.Math.PI:0}°" : "death") : l.color.ToString())) + "]"))
             + (_levelManager.levelContainer.GetComponentsInChildren<Transform>().Any(t => t.name == "Level End") ? " | level end" : ""));
         lLines.Add($"cylinders z: {string.Join(" ", _levelManager.mainCylinderContainer.GetComponentsInChildren<MeshRenderer>().Select(c => c.transform.position.z))}");
         lLines.Add($"camera: z {_camera.mainCam.transform.position.z:0.#} fov {_camera.mainCam.fieldOfView:0.#}{(_peakFov > _camera.mainCam.fieldOfView + 0.5f ? $" (peak {_peakFov:0.#})" : "")} {string.Join(", ", Effects())}");
