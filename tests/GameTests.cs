@@ -213,7 +213,7 @@ public class GameTests : SceneTest
     {
         string lScreen = Game("params", "sensitivity 1", "volume 1", "music on", "sfx on", "haptic on");
         Assert.Contains("effects:  | vibrations: 0", lScreen);
-        Assert.False(new[] { "Sensivity", "Volume", "Mute_Music", "Mute_SFX", "Haptic_Feedback" }.Any(PlayerPrefs.HasKey));
+        Assert.DoesNotContain(new[] { "Sensivity", "Volume", "Mute_Music", "Mute_SFX", "Haptic_Feedback" }, PlayerPrefs.HasKey);
     }
 
     [Fact]
@@ -229,7 +229,7 @@ public class GameTests : SceneTest
         string lScreen = Run("reset", "confirm", "wait 1");
         Assert.Contains("popins: none", lScreen);
         Assert.Contains("Current Level \"1\" | Next Level \"2\" | Coins \"<sprite=\"Game\" index=0> 0\"", lScreen);
-        Assert.False(new[] { "Score", "Best_Score", "Coins", "Level" }.Any(PlayerPrefs.HasKey));
+        Assert.DoesNotContain(new[] { "Score", "Best_Score", "Coins", "Level" }, PlayerPrefs.HasKey);
         Assert.Equal("Best: 0", UIManager.instance.bestScoreText.text);
     }
 
