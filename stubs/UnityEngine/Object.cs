@@ -37,11 +37,7 @@ namespace UnityEngine
             {
                 return;
             }
-            if (pObject is not GameObject lRoot)
-            {
-                pObject.destroyed = true;
-                return;
-            }
+            GameObject lRoot = (GameObject)pObject;
             lRoot.transform.SetParentQuiet(null);
             List<GameObject> lObjects = lRoot.Hierarchy(true).ToList();
             List<MonoBehaviour> lBehaviours = lObjects.SelectMany(o => o.components).OfType<MonoBehaviour>().Where(b => b.awoken).ToList();
