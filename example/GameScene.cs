@@ -275,9 +275,11 @@ public class GameScene : ExampleScene
     protected override string Screen()
     {
         List<string> lLines = new List<string>();
+        Dictionary<string, string> lTexts = Texts();
+        string[] lEffects = Effects();
         GameObject[] lScreens = { _ui.titleScreen, _ui.inGameScreen, _ui.gameOverScreen, _ui.levelCompleteScreen };
         lLines.Add($"state: {_gameManager.gameState} | screens: {string.Join(", ", lScreens.Where(s => s.activeSelf).Select(s => s.name))}");
-        lLines.Add("texts: " + string.Join(" | ", Texts().Values));
+        lLines.Add("texts: " + string.Join(" | ", lTexts.Values));
         lLines.Add($"progress bar: {_ui.levelProgressionBarFill.fillAmount:0%} (cursor {_ui.levelProgressionBarCursor.sprite?.name})" + (_ui.continueBtn.activeInHierarchy ? $" | continue timer: {_ui.continueBtnTimer.fillAmount:0%}" : ""));
         lLines.Add(PopinStates(_popinManager.popins.Where(p => p.gameObject.activeSelf)));
         if (_ui.sensivitySlider.gameObject.activeInHierarchy)
@@ -295,8 +297,8 @@ public class GameScene : ExampleScene
             + string.Join(" ", p.GetComponentsInChildren<Platform>().Select(l => l.isDeadly ? (l.rotate ? $"death turned {System.Math.Acos(System.Math.Min(1f, l.transform.rotation.w)) * 360 / System.Math.PI:0}°" : "death") : l.color.ToString())) + "]"))
             + (_levelManager.levelContainer.GetComponentsInChildren<Transform>().Any(t => t.name == "Level End") ? " | level end" : ""));
         lLines.Add($"cylinders z: {string.Join(" ", _levelManager.mainCylinderContainer.GetComponentsInChildren<MeshRenderer>().Select(c => c.transform.position.z))}");
-        lLines.Add($"camera: z {_camera.mainCam.transform.position.z:0.#} fov {_camera.mainCam.fieldOfView:0.#}{(_peakFov > _camera.mainCam.fieldOfView + 0.5f ? $" (peak {_peakFov:0.#})" : "")} {string.Join(", ", Effects())}");
-        string[] lGone = _seen.Keys.Except(Texts().Keys).Except(Effects()).Select(k => _seen[k]).ToArray();
+        lLines.Add($"camera: z {_camera.mainCam.transform.position.z:0.#} fov {_camera.mainCam.fieldOfView:0.#}{(_peakFov > _camera.mainCam.fieldOfView + 0.5f ? $" (peak {_peakFov:0.#})" : "")} {string.Join(", ", lEffects)}");
+        string[] lGone = _seen.Keys.Except(lTexts.Keys).Except(lEffects).Select(k => _seen[k]).ToArray();
         if (lGone.Length > 0)
         {
             lLines.Add("shown for a moment: " + string.Join(" | ", lGone));

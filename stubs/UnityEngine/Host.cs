@@ -51,7 +51,6 @@ namespace UnityEngine
         public static void Clear()
         {
             GameObject.all.Where(o => o.transform.parent == null).ToList().ForEach(Object.Destroy);
-            coroutines.Clear();
             Time.time = 0f;
             quit = false;
         }
