@@ -145,11 +145,11 @@ public class AudioManager : MonoBehaviour {
         int tSoundCount = 0;
 
         foreach (KeyValuePair<string, AudioClip> tKeyValuePair in sfxs) {
-            // Counts every key that contains `pName` anywhere in it. Variants are expected to be
+            // Counts the keys `pName_` followed by a number. Variants are expected to be
             // named `pName_0` up to `pName_(n-1)`: "Hit_0", "Hit_1" and "Hit_2" give a count of 3,
             // and the integer Random.Range picks 0, 1 or 2. With no match the count is 0,
             // Random.Range returns 0, and the lookup of `pName_0` throws.
-            if (tKeyValuePair.Key.IndexOf(pName) != -1) {
+            if (tKeyValuePair.Key.StartsWith(pName + "_") && int.TryParse(tKeyValuePair.Key.Substring(pName.Length + 1), out _)) {
                 tSoundCount++;
             }
         }
@@ -221,7 +221,9 @@ public class AudioManager : MonoBehaviour {
     }
 
     private void OnDestroy() {
-        // Clears the static reference so a later AudioManager can take over.
-        _instance = null;
+        // Clears the static reference, when it is this one, so a later AudioManager can take over.
+        if (_instance == this) {
+            _instance = null;
+        }
     }
 }

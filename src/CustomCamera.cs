@@ -128,7 +128,9 @@ public class CustomCamera : MonoBehaviour {
     }
 
     private void OnDestroy() {
-        _instance = null;
+        if (_instance == this) {
+            _instance = null;
+        }
     }
     #endregion
 }

@@ -264,7 +264,10 @@ public class GameManager : MonoBehaviour
     #region EventListener
     private void OnDestroy()
     {
-        _instance = null;
+        if (_instance == this)
+        {
+            _instance = null;
+        }
     }
     #endregion
 }

@@ -435,7 +435,10 @@ public class LevelManager : MonoBehaviour
 
     private void OnDestroy()
     {
-        _instance = null;
+        if (_instance == this)
+        {
+            _instance = null;
+        }
     }
     #endregion
 }

@@ -16,7 +16,7 @@ public class Platform : MonoBehaviour
     private bool _isDeadly;
     private ColorType _color;
 
-    public bool isDeadly => _isDeadly;
+    public bool isDeadly => LayerMask.NameToLayer("Death") == gameObject.layer;
     public ColorType color => _color;
 
     private void Awake()

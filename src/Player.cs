@@ -76,7 +76,10 @@ public class Player : MonoBehaviour
 
     private void OnDestroy()
     {
-        _instance = null;
+        if (_instance == this)
+        {
+            _instance = null;
+        }
     }
     #endregion
 }

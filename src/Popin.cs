@@ -235,21 +235,26 @@ public class Popin : MonoBehaviour {
             }
         }
 
+        // The callback goes with the first fade only, and runs at once when there is nothing to fade.
         for (int i = 0; i < imageChildren.Length; i++) {
             if (imageChildren[i].gameObject.GetInstanceID() != gameObject.GetInstanceID()) {
                 imageChildren[i].DOFade(pFloatToValue, pAnimTime).SetEase(pAnimEase).OnComplete(pCallBack);
+                pCallBack = null;
             }
         }
         for (int i = 0; i < textChildren.Length; i++) {
             if (textChildren[i].gameObject.GetInstanceID() != gameObject.GetInstanceID()) {
                 textChildren[i].DOFade(pFloatToValue, pAnimTime).SetEase(pAnimEase).OnComplete(pCallBack);
+                pCallBack = null;
             }
         }
         for (int i = 0; i < tmpChildren.Length; i++) {
             if (tmpChildren[i].gameObject.GetInstanceID() != gameObject.GetInstanceID()) {
                 currentTween = tmpChildren[i].DOFade(pFloatToValue, pAnimTime).SetEase(pAnimEase).OnComplete(pCallBack);
+                pCallBack = null;
             }
         }
+        pCallBack?.Invoke();
     }
 
     // Move

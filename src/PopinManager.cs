@@ -55,7 +55,6 @@ public class PopinManager : MonoBehaviour {
 	void InitSingleton() {
 		if (_instance != null) {
 			Destroy(gameObject);
-			_instance = null;
 			return;
 		}
 		_instance = this;
@@ -66,6 +65,9 @@ public class PopinManager : MonoBehaviour {
 
 	void Awake() {
 		InitSingleton();
+		if (_instance != this) {
+			return;
+		}
 
 		if (loadPopins) {
 			Load();
@@ -73,7 +75,7 @@ public class PopinManager : MonoBehaviour {
 
 		if (isPersistant) {
 			if (loadPopins) {
-				SceneManager.MoveGameObjectToScene(gameObject, SceneManager.GetSceneByName("Unity Popins"));
+				SceneManager.sceneLoaded += MoveToPopinsScene;
 			} else {
 				DontDestroyOnLoad(gameObject);
             }
@@ -82,6 +84,14 @@ public class PopinManager : MonoBehaviour {
 
 	public void Load() {
 		SceneManager.LoadScene("Unity Popins", LoadSceneMode.Additive);
+	}
+
+	// The additive load ends in a later frame: the move waits for it.
+	void MoveToPopinsScene(Scene pScene, LoadSceneMode pMode) {
+		if (pScene.name == "Unity Popins") {
+			SceneManager.sceneLoaded -= MoveToPopinsScene;
+			SceneManager.MoveGameObjectToScene(gameObject, pScene);
+		}
 	}
 
 	/* METHODS */

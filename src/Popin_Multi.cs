@@ -126,7 +126,9 @@ public class Popin_Multi : Popin {
     }
 
     private void GoToNextStep() {
-        _popinParts[_popinIndex - 1].SetActive(false);
+        if (_popinIndex > 0) {
+            _popinParts[_popinIndex - 1].SetActive(false);
+        }
         _popinParts[_popinIndex].SetActive(true);
     }
 

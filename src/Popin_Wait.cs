@@ -21,7 +21,7 @@ public class Popin_Wait : Popin {
     }
 
     public override void Close() {
-        if (!autoSkip && !skipObject.activeSelf) {
+        if (!autoSkip && skipObject && !skipObject.activeSelf) {
             return;
         }
         base.Close();
@@ -39,7 +39,7 @@ public class Popin_Wait : Popin {
     
         if (autoSkip) {
             Close();
-        } else {
+        } else if (skipObject) {
             skipObject.SetActive(true);
         }
     }

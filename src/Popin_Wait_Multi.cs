@@ -109,7 +109,7 @@ public class Popin_Wait_Multi : Popin_Wait {
 
     // STEPS
     private void NextStep() {
-        if (!skipObject.activeSelf || currentTween != null || DOTween.IsTweening(bgImage)) {
+        if ((skipObject && !skipObject.activeSelf) || currentTween != null || DOTween.IsTweening(bgImage)) {
             return;
         }
 
@@ -131,7 +131,9 @@ public class Popin_Wait_Multi : Popin_Wait {
     }
 
     private void GoToNextStep() {
-        _popinParts[_popinIndex - 1].SetActive(false);
+        if (_popinIndex > 0) {
+            _popinParts[_popinIndex - 1].SetActive(false);
+        }
         _popinParts[_popinIndex].SetActive(true);
     }
 

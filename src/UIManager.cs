@@ -457,6 +457,9 @@ public class UIManager : MonoBehaviour {
 
     private void OnDestroy()
     {
-        _instance = null;
+        if (_instance == this)
+        {
+            _instance = null;
+        }
     }
 }

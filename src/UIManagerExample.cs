@@ -19,7 +19,6 @@ public class UIManagerExample : MonoBehaviour {
     void InitSingleton() {
         if (_instance != null) {
             Destroy(gameObject);
-            _instance = null;
             return;
         }
         _instance = this;
@@ -49,7 +48,7 @@ public class UIManagerExample : MonoBehaviour {
     }
 
     public void WaitMultiBtnClicked() {
-        onBtnClicked();
+        onBtnClicked(true);
         PopinManager.instance.Open("popin wait multi");
     }
 

@@ -26,6 +26,14 @@ public class GameTests : SceneTest
         Assert.Equal("Best: 9", UIManager.instance.bestScoreText.text);
         Assert.Equal(new[] { 10f, 20f, 30f }, Patterns().Select(p => p.transform.position.z));
         Assert.Single(Platforms(Patterns()[0], Player.instance.color));
+
+        MonoBehaviour[] lManagers = { AudioManager.instance, CustomCamera.instance, UIManager.instance, GameManager.instance, LevelManager.instance, Player.instance, PopinManager.instance };
+        foreach (MonoBehaviour lManager in lManagers)
+        {
+            Object.Instantiate(lManager);
+        }
+        Run("wait 1");
+        Assert.Equal(lManagers, new MonoBehaviour[] { AudioManager.instance, CustomCamera.instance, UIManager.instance, GameManager.instance, LevelManager.instance, Player.instance, PopinManager.instance });
     }
 
     [Fact]

@@ -33,6 +33,15 @@ public class PopinsTests : SceneTest
         Run("wait 1");
         Assert.Contains("Error: The id \"popin nope\" could not be found", log);
         Assert.Equal(0, PopinManager.instance.openedPopins);
+
+        PopinManager lManager = PopinManager.instance;
+        UIManagerExample lExample = UIManagerExample.instance;
+        Object.Instantiate(lManager);
+        Object.Instantiate(lExample);
+        Run("wait 1");
+        Assert.Same(lManager, PopinManager.instance);
+        Assert.Same(lExample, UIManagerExample.instance);
+        Assert.Equal(5, lManager.popins.Count);
     }
 
     [Fact]
@@ -46,6 +55,10 @@ public class PopinsTests : SceneTest
         Assert.Contains("\"Part 1 of 3\"", Run("multi"));
         Assert.Contains("\"Part 3 of 3\"", Run("step 2"));
         Assert.Contains("\"Part 2 of 3\"", Run("reopen"));
+        Assert.Contains("\"Part 1 of 3\"", Run("reopen"));
+        PopinManager.instance.Close("popin multi");
+        Assert.Contains("popins: none", Run("wait 1"));
+        Assert.Contains("\"Part 1 of 3\"", Run("multi"));
     }
 
     [Fact]
@@ -76,5 +89,8 @@ public class PopinsTests : SceneTest
         Assert.Contains("\"Part 2 of 3\" scale 1 position (0, 0, 0) | skip hidden", Run("click"));
         Assert.Contains("\"Part 3 of 3\"", Run("wait 1", "click"));
         Assert.Contains("popins: none", Run("wait 1", "click"));
+        Run("waitmulti");
+        PopinManager.instance.Close("popin wait multi");
+        Assert.Contains("popins: none", Run("wait 1"));
     }
 }

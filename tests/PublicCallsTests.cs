@@ -19,6 +19,7 @@ public class PublicCallsTests : SceneTest
         AudioSource[] lSources = AudioManager.instance.GetComponentsInChildren<AudioSource>();
         AudioManager.instance.sfxs.Add("Hit_0", new AudioClip { name = "Hit_0" });
         AudioManager.instance.sfxs.Add("Hit_1", new AudioClip { name = "Hit_1" });
+        AudioManager.instance.sfxs.Add("Hit", new AudioClip { name = "Hit" });
         for (int i = 0; i < 30; i++)
         {
             AudioManager.instance.PlayMultiSFX("Hit");

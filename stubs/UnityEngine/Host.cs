@@ -14,18 +14,22 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
+        internal static readonly List<Action> loads = new List<Action>();
         private static readonly Dictionary<(Type, string), MethodInfo> _messages = new Dictionary<(Type, string), MethodInfo>();
 
         public static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         public static readonly List<string> layers = new List<string> { "Default" };
         public static bool quit;
 
-        // One frame: Starts still pending, Update, coroutines, LateUpdate.
+        // One frame: scenes loaded in the last one, Starts still pending, Update, coroutines, LateUpdate.
         public static void Frame(float pDeltaTime, params KeyCode[] pKeys)
         {
             Time.deltaTime = pDeltaTime;
             Time.time += pDeltaTime;
             keys.UnionWith(pKeys);
+            Action[] lLoads = loads.ToArray();
+            loads.Clear();
+            Array.ForEach(lLoads, l => l());
             for (int i = 0; i < behaviours.Count; i++)
             {
                 MonoBehaviour lBehaviour = behaviours[i];
@@ -53,6 +57,7 @@ namespace UnityEngine
             GameObject.all.Where(o => o.transform.parent == null).ToList().ForEach(Object.Destroy);
             Time.time = 0f;
             quit = false;
+            loads.Clear();
         }
 
         private static void SendAll(string pMessage)

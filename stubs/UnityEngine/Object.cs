@@ -53,7 +53,8 @@ namespace UnityEngine
         }
 
         // Copies the object's GameObject and its children, with new components whose public and
-        // [SerializeField] fields are copied (references inside the copy pointing into the copy).
+        // [SerializeField] fields are copied (references inside the copy pointing into the copy);
+        // a dictionary, which Unity does not serialize, starts fresh.
         public static T Instantiate<T>(T pOriginal) where T : Object
         {
             GameObject lSource = pOriginal as GameObject ?? ((Component)(Object)pOriginal).gameObject;
@@ -98,7 +99,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo lField in lType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!lField.IsInitOnly && (lField.IsPublic || lField.IsDefined(typeof(SerializeField))))
+                    if (!lField.IsInitOnly && (lField.IsPublic || lField.IsDefined(typeof(SerializeField))) && !typeof(System.Collections.IDictionary).IsAssignableFrom(lField.FieldType))
                     {
                         object lValue = lField.GetValue(pSource);
                         lField.SetValue(pCopy, lValue != null && pMap.TryGetValue(lValue, out object lMapped) ? lMapped : lValue);

@@ -117,13 +117,18 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Additive }
 
-    public struct Scene { }
+    public struct Scene { public string name; }
 
-    // Loading a scene builds what the host registered under its name (Host.scenes).
+    // Loading a scene builds what the host registered under its name (Host.scenes) in the next
+    // frame, as Unity does, and then raises sceneLoaded.
     public static class SceneManager
     {
-        public static void LoadScene(string pName, LoadSceneMode pMode) => Host.scenes[pName]();
-        public static Scene GetSceneByName(string pName) => new Scene();
+        public static event System.Action<Scene, LoadSceneMode> sceneLoaded;
+        public static void LoadScene(string pName, LoadSceneMode pMode) => Host.loads.Add(() =>
+        {
+            Host.scenes[pName]();
+            sceneLoaded?.Invoke(new Scene { name = pName }, pMode);
+        });
         public static void MoveGameObjectToScene(GameObject pObject, Scene pScene) { }
     }
 }
