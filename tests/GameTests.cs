@@ -7,6 +7,8 @@ public class GameTests : SceneTest
 {
     private static Pattern[] Patterns() => LevelManager.instance.patternsContainer.GetComponentsInChildren<Pattern>(true);
 
+    private static MonoBehaviour[] Managers() => new MonoBehaviour[] { AudioManager.instance, CustomCamera.instance, UIManager.instance, GameManager.instance, LevelManager.instance, Player.instance, PopinManager.instance };
+
     private static Platform[] Platforms(Pattern pPattern, ColorType pColor) => pPattern.GetComponentsInChildren<Platform>(true).Where(p => !p.isDeadly && p.color == pColor).ToArray();
 
     [Fact]
@@ -27,13 +29,13 @@ public class GameTests : SceneTest
         Assert.Equal(new[] { 10f, 20f, 30f }, Patterns().Select(p => p.transform.position.z));
         Assert.Single(Platforms(Patterns()[0], Player.instance.color));
 
-        MonoBehaviour[] lManagers = { AudioManager.instance, CustomCamera.instance, UIManager.instance, GameManager.instance, LevelManager.instance, Player.instance, PopinManager.instance };
+        MonoBehaviour[] lManagers = Managers();
         foreach (MonoBehaviour lManager in lManagers)
         {
             Object.Instantiate(lManager);
         }
         Run("wait 1");
-        Assert.Equal(lManagers, new MonoBehaviour[] { AudioManager.instance, CustomCamera.instance, UIManager.instance, GameManager.instance, LevelManager.instance, Player.instance, PopinManager.instance });
+        Assert.Equal(lManagers, Managers());
     }
 
     [Fact]
