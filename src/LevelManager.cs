@@ -120,10 +120,10 @@ public class LevelManager : MonoBehaviour
 
         _mainCylinderSizeZ = _mainCylinders[0].GetComponent<MeshRenderer>().bounds.size.z;
 
-        GenerateLeveDesignFromJson();
+        GenerateLevelDesignFromJson();
     }
 
-    private void GenerateLeveDesignFromJson()
+    private void GenerateLevelDesignFromJson()
     {
         string ldJson = Resources.Load<TextAsset>("Level Design/LD").ToString();
         _levelDesign = JsonUtility.FromJson<LevelDesign>(ldJson);
