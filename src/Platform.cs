@@ -54,10 +54,8 @@ public class Platform : MonoBehaviour
 
     public void Flash(float pFlashDuration = 0.25f, int pLoops = 5)
     {
-        Color lFlashColor = new Color(1f, 1f, 1f);
-
         _mr.material
-            .DOColor(lFlashColor, pFlashDuration)
+            .DOColor(Color.white, pFlashDuration)
             .SetLoops(pLoops, LoopType.Yoyo)
             .OnComplete(() => {
                 _mr.material.color = _baseColor;
