@@ -28,7 +28,7 @@ public class Popin_Wait_Multi : Popin_Wait {
         }
     }
 
-    void Start() {
+    protected override void Start() {
         base.Start();
 
         var entry = new EventTrigger.Entry { eventID = EventTriggerType.PointerClick };
